@@ -92,11 +92,11 @@ namespace RegParamCollect
                 // Process files in scanFolder using the Files classes, _files collected
                 if (Directory.Exists(Path.Combine( rootfolder, "TouchGFX")))
                 {
-                    scanFolder = Path.Combine(rootfolder, @"TouchGFX\gui\src");
+                    scanFolder = Path.Combine(rootfolder, @"TouchGFX/gui/src");
                 }
                 else
                 {
-                    scanFolder = Path.Combine(rootfolder, @"TouchGFX_Oxpecker\gui\src");
+                    scanFolder = Path.Combine(rootfolder, @"TouchGFX_Oxpecker/gui/src");
                 }
 
                 if (!Directory.Exists(scanFolder))
