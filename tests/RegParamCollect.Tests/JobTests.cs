@@ -25,6 +25,12 @@ namespace RegParamCollect.Tests
             _run = run;
         }
 
+        static string Section(string text, string from, string to)
+        {
+            text = text.Substring(text.IndexOf(from));
+            return text.Substring(0, text.IndexOf(to));
+        }
+
         [Fact]
         public void Job1_WritesFiveFilesWithOneRowPerParameterAndKeyboardInject()
         {
@@ -63,8 +69,7 @@ namespace RegParamCollect.Tests
             string c = RunProgram.Read(_run.Root, RunProgram.UsercfgC);
             Assert.Contains(".display_timeout = 0x1E,", c);
             Assert.Contains("return user_cfg_temporary.display_timeout;", c);
-            string buckets = c.Substring(c.IndexOf("GetBucketIndex(uint16_t attributeNumber )"));
-            buckets = buckets.Substring(0, buckets.IndexOf("return retval;"));
+            string buckets = Section(c, "GetBucketIndex(uint16_t attributeNumber )", "return retval;");
             Assert.Contains("case 0x8A0: // \"Key Beep\" PARAM_TYPE_BOOL ps_byte", buckets);
             Assert.Contains("case 0x8C3: // \"Volume\" PARAM_TYPE_NUMERIC ps_byte", buckets);
             Assert.DoesNotContain("0x860", buckets);
@@ -78,8 +83,7 @@ namespace RegParamCollect.Tests
             Assert.Contains("0x8A1, 20, \"false\", 0x00, \"Dark\", 0, 0, { 0 }, spc_vendornew, 4", h);
 
             string c = RunProgram.Read(_run.Root, RunProgram.UsercfgC);
-            string volume = c.Substring(c.IndexOf("case 0x8C3:  // \"Volume\""));
-            volume = volume.Substring(0, volume.IndexOf("} // switch"));
+            string volume = Section(c, "case 0x8C3:  // \"Volume\"", "} // switch");
             Assert.Contains("if (  value > 10)", volume);
             Assert.Contains("if ( false == true )", volume);
             Assert.Contains("case 0:", volume);
@@ -144,6 +148,7 @@ namespace RegParamCollect.Tests
         }
 
         [Theory]
+        [InlineData("", "RegParamCollect: bad rootfolder: ")]
         [InlineData("TouchGFX/gui/src", "RegParamCollect bad scanfolder: ")]
         [InlineData("Drivers/BSP/Feature", "RegParamCollect: bad stubfunc scanfolder: ")]
         [InlineData("Core/Inc", "OutPr: canopycoreincDir folder not found: ")]
