@@ -298,7 +298,7 @@ namespace RegParamCollect
         /// <summary>
         /// maxvalue must be a plain decimal that fits in a signed int; hex strings and values above
         /// 2147483647 always fail, so a dword check never actually reaches 0xffffffff. Negative
-        /// decimals make Convert.ToUInt32 throw.
+        /// decimals fail too.
         /// </summary>
         public bool CheckParamsize(string paramsize, string maxvalue)
         {
@@ -306,9 +306,9 @@ namespace RegParamCollect
             var pst = ConvertParamSizeToType(paramsize);
             if (pst!= ParamSizeType.ps_unknown)
             {
-                if (IsValNumber(maxvalue))
+                uint mval;
+                if (IsValNumber(maxvalue) && uint.TryParse(maxvalue, out mval))
                 {
-                    uint mval = Convert.ToUInt32(maxvalue);
                     if (!(mval > GetMaxValFromParamSize(pst))) b = true;
                 }
             }

@@ -284,7 +284,7 @@ namespace RegParamCollect
       } // preamble(...)
 
       /// <summary>
-      /// Does not flush; postamble flushes once at the end.
+      /// Does not flush; postamble flushes and closes once at the end.
       /// </summary>
       private void preamble_line_write(string line)
       {
@@ -306,7 +306,7 @@ namespace RegParamCollect
          preamble_line_write( "                                                                                                        " );
          preamble_line_write( "                                                                                                        " );
          preamble_line_write( "#endif /* __CANOPYAUTOPARAMS_H */                                                                       " );
-         _curSW.Flush();
+         _curSW.Close();
       }
 
    //-------------------------------------------------------------------------
@@ -467,8 +467,8 @@ namespace RegParamCollect
 
    /// <summary>
    /// Closes the user header: the attribute query enum, the public prototypes, then the extern "C"
-   /// block, the SIMULATOR block and the include guard, in that nesting order. It flushes the
-   /// header.
+   /// block, the SIMULATOR block and the include guard, in that nesting order. It flushes and
+   /// closes the header.
    /// </summary>
    public void usrcfgH_postamble()
    {
@@ -521,7 +521,7 @@ namespace RegParamCollect
       _usercfgH_SW.WriteLine( "                                                                                                     " );
       _usercfgH_SW.WriteLine( "#endif  /* __CANOPYAUTOUSER_CFG_H  */                                                                " );
 
-      _usercfgH_SW.Flush();
+      _usercfgH_SW.Close();
    }
    
    //-------------------------------------------------------------------
@@ -1205,15 +1205,15 @@ namespace RegParamCollect
       _usercfgC_SW.WriteLine( line );
    }
    /// <summary>
-   /// Closes the #ifndef SIMULATOR block opened in usrcfgC_preamble and flushes. It must be the
-   /// last write to the C source.
+   /// Closes the #ifndef SIMULATOR block opened in usrcfgC_preamble and closes the file. It must
+   /// be the last write to the C source.
    /// </summary>
    public void usrcfgC_postamble()
    {
       _usercfgC_SW.WriteLine( "                                                                                      " );
       _usercfgC_SW.WriteLine( "                                                                                      " ); 
       _usercfgC_SW.WriteLine( "#endif // NOT SIMULATOR                                                                                      " );
-      _usercfgC_SW.Flush();
+      _usercfgC_SW.Close();
    }
 
    // ----------------------------------------------------------------
@@ -1229,8 +1229,8 @@ namespace RegParamCollect
       _usercfgC_SW.WriteLine( "   uint16_t retval = 0;                                          " );
       _usercfgC_SW.WriteLine( "   uint32_t attrscode = 0;                                       " );
       _usercfgC_SW.WriteLine( "                                                                 " );
-      // Names are looked up by their summed code first. Only colliding names fall through to the
-      // string comparisons in the default branch.
+      // Names are looked up by their summed code first, then confirmed by strcmp. Colliding names
+      // fall through to the string comparisons in the default branch.
       _usercfgC_SW.WriteLine( "   attrscode = GetSCode( attrname );                             " );
       _usercfgC_SW.WriteLine( "   switch(attrscode)                                             " );
       _usercfgC_SW.WriteLine( "   {                                                             " );
@@ -1250,7 +1250,7 @@ namespace RegParamCollect
          return;
 
       _usercfgC_SW.WriteLine("      case " + kv.Value.namescode.ToString() + ":// " + kv.Value.cname  );
-      _usercfgC_SW.WriteLine("         retval = " + kv.Value.cparamattribute + ";");
+      _usercfgC_SW.WriteLine("         if (strcmp(attrname, " + kv.Value.cname + ") == 0) retval = " + kv.Value.cparamattribute + ";");
       _usercfgC_SW.WriteLine("         break; ");
    }
 

@@ -54,9 +54,10 @@ namespace RegParamCollect
             System.IO.StreamReader sReader;
             string aLine;
             // The descriptor is escaped so it is matched literally even when it holds regex
-            // characters. The match can fall anywhere in a line, which is why the name is compared
+            // characters. It must stand as a whole word, so a longer name that begins with it is
+            // passed over. The match can fall anywhere in a line, which is why the name is compared
             // again below.
-            string stREGISTER_DESC_STRING = @"(?<SDESCR>" + System.Text.RegularExpressions.Regex.Escape(specialDescr) + ")";
+            string stREGISTER_DESC_STRING = @"(?<SDESCR>\b" + System.Text.RegularExpressions.Regex.Escape(specialDescr) + @"\b)";
             string stEditflag = @"(true|false)";
             string stshowRadioWidget = @"(true|false)";
             string stString = @"([""'])(?:(?=(\\?))\2.)*?\1";
@@ -85,6 +86,7 @@ namespace RegParamCollect
             }
             aFile = new FileStream(_fileToparsePath, FileMode.Open, FileAccess.Read);
             sReader = new StreamReader(aFile);
+            using (sReader) // also closes the file when ParseError throws
             while (!eof)
             {
                 aLine = sReader.ReadLine();
@@ -221,7 +223,7 @@ namespace RegParamCollect
             System.IO.FileStream aFile;
             System.IO.StreamReader sReader;
             string aLine;
-            string stREGISTER_DESC_NUM = @"(?<SDESCR>" + System.Text.RegularExpressions.Regex.Escape(specialDescr) + ")";
+            string stREGISTER_DESC_NUM = @"(?<SDESCR>\b" + System.Text.RegularExpressions.Regex.Escape(specialDescr) + @"\b)";
             string stminValue = @"[0-9]+";
             string stmaxValue = @"[0-9]+";
             string stEditflag = @"(true|false)";
@@ -255,6 +257,7 @@ namespace RegParamCollect
             }
             aFile = new FileStream(_fileToparsePath, FileMode.Open, FileAccess.Read);
             sReader = new StreamReader(aFile);
+            using (sReader) // also closes the file when ParseError throws
             while (!eof)
             {
                 aLine = sReader.ReadLine();
@@ -445,6 +448,7 @@ namespace RegParamCollect
             _fileToparsePath = fileToparsePath;
             aFile = new FileStream(fileToparsePath, FileMode.Open, FileAccess.Read);
             sReader = new StreamReader(aFile);
+            using (sReader) // also closes the file when ParseError throws
             while (true)
             {
                 aLine = sReader.ReadLine();

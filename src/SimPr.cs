@@ -109,8 +109,7 @@ namespace RegParamCollect
             {
                 throw new Exception("SimPr : error in creating _usercfgH_fs");
             }
-            // The writer owns the stream and nothing in this class disposes either one; output
-            // only reaches disk through the Flush calls in the postamble methods.
+            // The writer owns the stream; the postamble methods flush and close both.
             _usercfgH_SW = new StreamWriter(_usercfgH_FS);
             if (_usercfgH_SW == null) { throw new Exception("SimPr : error in creating _usercfgH_sw"); }
 
@@ -320,9 +319,9 @@ namespace RegParamCollect
             _usercfgH_SW.WriteLine("                                                                                                     ");
             _usercfgH_SW.WriteLine("#endif  /* __CANOPYAUTOUSER_CFG_H  */                                                                ");
 
-            // This is the only flush of the header writer; without it, buffered header text may
-            // never reach the file.
-            _usercfgH_SW.Flush();
+            // This is the only flush of the header writer; closing it writes the buffered header
+            // text and releases the file.
+            _usercfgH_SW.Close();
         }
 
         // -----------------------------------------------
@@ -636,7 +635,7 @@ namespace RegParamCollect
             // Closes the "#ifdef SIMULATOR" opened in usrcfgC_preamble, so this must be the last
             // text written to the file.
             _usercfgC_SW.WriteLine("#endif // SIMULATOR                                          ");
-            _usercfgC_SW.Flush();
+            _usercfgC_SW.Close();
         }
 
         // --------------------------------------

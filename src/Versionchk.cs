@@ -87,7 +87,7 @@ namespace RegParamCollect
             // The stream is opened before the try, so an open failure propagates as is.
             // Deserialization failures are rethrown with only the message, losing the original
             // stack.
-            FileStream reader = new FileStream(_bldChainVersionPath, FileMode.Open);
+            FileStream reader = new FileStream(_bldChainVersionPath, FileMode.Open, FileAccess.Read);
             XmlSerializer serializer = new XmlSerializer(typeof(BuildChainConfig));
             BuildChainConfig list = null;
             try

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -156,6 +157,18 @@ namespace RegParamCollect.Tests
             Assert.StartsWith("File not found: ", Assert.Throws<Exception>(() => new Versionchk(root)).Message);
             File.Delete(xml);
             Assert.StartsWith("Bad bldChainVersions.xml: ", Assert.Throws<Exception>(() => new Versionchk(root)).Message);
+        }
+
+        [Fact]
+        public void VersionchkReadsAReadOnlyVersionFile()
+        {
+            string root = RunProgram.CopySample();
+            string xml = Path.Combine(root, "bldChainVersions.xml");
+            File.SetUnixFileMode(xml, UnixFileMode.UserRead);
+            // root passes the mode bits; the immutable flag refuses it write access too
+            Process.Start("chattr", "+i " + xml).WaitForExit();
+            try { new Versionchk(root); }
+            finally { Process.Start("chattr", "-i " + xml).WaitForExit(); }
         }
 
         [Fact]

@@ -46,7 +46,16 @@ namespace RegParamCollect.Tests
         {
             string num = Block(Fields("a", "PARAM_TYPE_NUMERIC", def: "0x00"));
             Assert.Matches(@"Parse Error: .*\n.*\.cpp, Line: 10\b", Parse(num));
-            Assert.Contains("DescriptorName not matching: aDescrOld expect: aDescr", Parse(DescNum("aDescrOld", "0", "1", "0x00") + num));
+            Assert.Contains("DescriptorName not matching: aDescr x expect: aDescr", Parse(DescNum("aDescr x", "0", "1", "0x00") + num));
+        }
+
+        [Fact]
+        public void ParserPassesOverALongerDescriptorNameBeforeTheNamedOne()
+        {
+            string num = DescNum("aDescrOld", "0", "1", "0x00") + DescNum("aDescr", "0", "1", "0x00");
+            Assert.Equal("", Parse(num + Block(Fields("a", "PARAM_TYPE_NUMERIC", def: "0x00"))));
+            string str = DescString("aDescrOld", "Light") + DescString("aDescr", "Light,Dark");
+            Assert.Equal("", Parse(str + Block(Fields("a", "PARAM_TYPE_STRING", size: "20", def: "0x01"))));
         }
 
         [Fact]
