@@ -706,8 +706,8 @@ namespace RegParamCollect
          _usercfgC_SW.WriteLine( "}                                                   " );
       }
 
-      // The set stub follows the same rule as the get stub above, keyed on SetStufFnInCode.
-      if ( kv.Value.SetStufFnInCode == false && kv.Value.specialcase != Helper.SpecialCases.spc_zlegacywithauto )
+      // The set stub follows the same rule as the get stub above, keyed on SetStubFnInCode.
+      if ( kv.Value.SetStubFnInCode == false && kv.Value.specialcase != Helper.SpecialCases.spc_zlegacywithauto )
       {
          _usercfgC_SW.WriteLine( "// Set Stub Function for {0}", kv.Value.ctype );
          _usercfgC_SW.WriteLine( "void {0}(uint32_t value)", kv.Value.SetStubFunctionName );

@@ -110,19 +110,19 @@ namespace RegParamCollect
                 if (_dic_type_paramcontext.Where(x => x.Value.namescode == pc.namescode).Count() > 0)
                 {
                     pc.duplicatescodeflag = true;
-                    bool isGood2 = false;
-                    // The Where above already found a match, so this loop always sets isGood2; the
+                    bool found = false;
+                    // The Where above already found a match, so this loop always sets found; the
                     // throw only guards against the two lookups disagreeing.
                     foreach( KeyValuePair <string, ParamContext> kp in _dic_type_paramcontext)
                     {
                         if(kp.Value.namescode == pc.namescode )
                         {
                             kp.Value.duplicatescodeflag = true;
-                            isGood2 = true;
+                            found = true;
                             break;
                         }
                     }
-                    if (!isGood2)
+                    if (!found)
                     {
                         string emsg = string.Format("Error AddParam internal error with namescode handling");
                         throw new Exception(emsg);
@@ -212,21 +212,21 @@ namespace RegParamCollect
 
 
             // Check min/max
-            int DmyVal1, DmyVal2;
+            int minValue, maxValue;
             // hextoint is not checked for -1 here, so a non-hex min or max becomes -1 and shifts
             // the range test below.
-            DmyVal1 = h.hextoint(psc.minVal);
-            DmyVal2 = h.hextoint(psc.maxVal);
+            minValue = h.hextoint(psc.minVal);
+            maxValue = h.hextoint(psc.maxVal);
 
             // Check NVALs
-            foreach (string vtem in psc.valsetArray)
+            foreach (string nval in psc.valsetArray)
             {
-                int d = h.hextoint(vtem);
+                int d = h.hextoint(nval);
 
-                if (d < DmyVal1 || d > DmyVal2)
+                if (d < minValue || d > maxValue)
                 {
                     Console.WriteLine("File: {0}, Line: {1}", _dic_type_paramcontext[ctype].GetFilePath, _dic_type_paramcontext[ctype].GetLineNumber);
-                    string emsg = string.Format("{0} has value set: {1} outside of defined min: {2} max:{3} range", ctype, d, DmyVal1, DmyVal2);
+                    string emsg = string.Format("{0} has value set: {1} outside of defined min: {2} max:{3} range", ctype, d, minValue, maxValue);
                     throw new System.Exception(emsg);
                 }
             }
@@ -375,7 +375,7 @@ namespace RegParamCollect
                 throw new Exception(emsgx);
             }
 			
-			_dic_type_paramcontext[ctype].SetStufFnInCode = exist;
+			_dic_type_paramcontext[ctype].SetStubFnInCode = exist;
 		 }
 
 

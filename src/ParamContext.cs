@@ -494,7 +494,7 @@ namespace RegParamCollect {
             set { _getstubfnInCode = value; }
         }
 
-        public bool SetStufFnInCode {
+        public bool SetStubFnInCode {
             get { return _setstubfnInCode; }
             set { _setstubfnInCode = value; }
         }

@@ -66,7 +66,7 @@ namespace RegParamCollect
             pscs = null;
             MatchCollection mc;
             var lineno = 0;
-            System.Text.RegularExpressions.Regex rxREGISTER_DESC_NUM = new System.Text.RegularExpressions.Regex(stREGISTER_DESC_STRING);
+            System.Text.RegularExpressions.Regex rxREGISTER_DESC_STRING = new System.Text.RegularExpressions.Regex(stREGISTER_DESC_STRING);
             System.Text.RegularExpressions.Regex rxEditflag = new System.Text.RegularExpressions.Regex(stEditflag);
             System.Text.RegularExpressions.Regex rxshowRadioWidget = new System.Text.RegularExpressions.Regex(stshowRadioWidget);
             System.Text.RegularExpressions.Regex rxString = new System.Text.RegularExpressions.Regex(stString);
@@ -102,19 +102,19 @@ namespace RegParamCollect
                 //   Still looking for the special REGISTER_DESC_STRING
                 if (pscs == null)
                 {
-                    mc = rxREGISTER_DESC_NUM.Matches(aLine);
+                    mc = rxREGISTER_DESC_STRING.Matches(aLine);
                     if (mc.Count > 0)
                     {
                         // The macro name, commas and opening brackets are stripped and the rest
                         // trimmed, so "REGISTER_DESC_STRING(selFoo," yields "selFoo". It must
                         // equal the requested descriptor exactly, otherwise parsing stops.
-                        var appname = aLine.Replace("REGISTER_DESC_STRING", "");
-                        appname = appname.Replace(",", "");
-                        appname = appname.Replace("(", "");
-                        appname = appname.Trim();
-                        if (specialDescr.CompareTo(appname) != 0)
+                        var descrname = aLine.Replace("REGISTER_DESC_STRING", "");
+                        descrname = descrname.Replace(",", "");
+                        descrname = descrname.Replace("(", "");
+                        descrname = descrname.Trim();
+                        if (specialDescr.CompareTo(descrname) != 0)
                         {
-                            string msgerr = string.Format("DescriptorName not matching: {0} expect: {1}", appname, specialDescr);
+                            string msgerr = string.Format("DescriptorName not matching: {0} expect: {1}", descrname, specialDescr);
                             ParseError(_fileToparsePath, lineno, msgerr);
                         }
                         pscs = new ParamSetContextString(_fileToparsePath, lineno);
@@ -277,13 +277,13 @@ namespace RegParamCollect
                         // The macro name, commas and opening brackets are stripped and the rest
                         // trimmed, so "REGISTER_DESC_NUM(selFoo," yields "selFoo". It must equal
                         // the requested descriptor exactly, otherwise parsing stops.
-                        var appname=aLine.Replace("REGISTER_DESC_NUM","");
-                        appname=appname.Replace(",", "");
-                        appname = appname.Replace("(", "");
-                        appname=appname.Trim();
-                        if(specialDescr.CompareTo(appname)!=0)
+                        var descrname=aLine.Replace("REGISTER_DESC_NUM","");
+                        descrname=descrname.Replace(",", "");
+                        descrname = descrname.Replace("(", "");
+                        descrname=descrname.Trim();
+                        if(specialDescr.CompareTo(descrname)!=0)
                         {
-                            string msgerr = string.Format("DescriptorName not matching: {0} expect: {1}", appname, specialDescr);
+                            string msgerr = string.Format("DescriptorName not matching: {0} expect: {1}", descrname, specialDescr);
                             ParseError(_fileToparsePath, lineno, msgerr);
                         }
                         psc = new ParamSetContext(_fileToparsePath, lineno);

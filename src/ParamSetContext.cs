@@ -180,61 +180,61 @@ namespace RegParamCollect
         /// </summary>
         private bool EnterNextState(ParamSetStates pstate)
         {
-            bool ret_retcode = true;
+            bool success = true;
             switch (pstate)
             {
                 case ParamSetStates.stUnknown:
                 case ParamSetStates.stCreated:     // these states will never be reached
                 case ParamSetStates.stEnterBracket:
-                    ret_retcode = false;
+                    success = false;
                     break;
                 case ParamSetStates.stMinValue:
                     if (_curstate == ParamSetStates.stEnterBracket)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStates.stMaxValue:
                     if (_curstate == ParamSetStates.stMinValue)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStates.stEditflag:
                     if (_curstate == ParamSetStates.stMaxValue)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStates.stShowRadioWidget:
                     if (_curstate == ParamSetStates.stEditflag)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStates.stDescr:
                     if (_curstate == ParamSetStates.stShowRadioWidget)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStates.stVal:
                     if (_curstate == ParamSetStates.stDescr || _curstate == ParamSetStates.stVal)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStates.stExitBracket:
                     if (_curstate == ParamSetStates.stVal)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 default:
-                    ret_retcode = false;
+                    success = false;
                     break;
             }
-            return ret_retcode;
+            return success;
         }
         #endregion
 

@@ -107,49 +107,49 @@ namespace RegParamCollect
         /// </summary>
         private bool EnterNextState(ParamSetStringStates pstate)
         {
-            bool ret_retcode = true;
+            bool success = true;
             switch (pstate)
             {
                 case ParamSetStringStates.stUnknown:
                 case ParamSetStringStates.stCreated:
                 case ParamSetStringStates.stEnterBracket:
-                    ret_retcode = false;
+                    success = false;
                     break;
                 case ParamSetStringStates.stEditflag:
                     if (_curstate == ParamSetStringStates.stEnterBracket)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStringStates.stShowRadioWidget:
                     if (_curstate == ParamSetStringStates.stEditflag)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStringStates.stDefaultString:
                     if (_curstate == ParamSetStringStates.stShowRadioWidget)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStringStates.stVal:
                     if (_curstate == ParamSetStringStates.stDefaultString || _curstate == ParamSetStringStates.stVal)
                         _curstate = pstate;
                     else
-                        ret_retcode = false;
+                        success = false;
                     break;
                 case ParamSetStringStates.stExitBracket:
                     if (_curstate == ParamSetStringStates.stVal)
                         _curstate = pstate;
                     else
-                    ret_retcode = false;
+                    success = false;
                 break;
                 default:
-                    ret_retcode = false;
+                    success = false;
                     break;
             }
-            return ret_retcode;
+            return success;
         }
         #endregion
 

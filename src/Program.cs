@@ -70,7 +70,7 @@ namespace RegParamCollect
             ExitCode retcode = ExitCode.Error;
 
             FileCollect fc = new FileCollect();                                 // files to collect * * .* files
-            StaticRules sr0 = new StaticRules();                                // static rules
+            StaticRules sr = new StaticRules();                                // static rules
             RulesEngine re = new RulesEngine();
             FileCollect stubfnscan = new FileCollect(FileCollect.FileScanCases.flscan_stubfn);
 
@@ -126,13 +126,13 @@ namespace RegParamCollect
                 stubfnscan.ScanFiles(stubfnFolder);
                 foreach (FileInfo fi in fc.CollectedFiles)
                 {
-                    ParamParser _pp0 = new ParamParser();
+                    ParamParser pp = new ParamParser();
                     // Parsing fills paramCol through the ref argument; the special descriptors
                     // found are applied just below, before the next file.
-                    _pp0.ParseFile(fi.FullName, sr0, re, ref paramCol);
-                    if (_pp0.SpecialDescrList.Count > 0)
+                    pp.ParseFile(fi.FullName, sr, re, ref paramCol);
+                    if (pp.SpecialDescrList.Count > 0)
                     {
-                        foreach (SpecialDescr i in _pp0.SpecialDescrList)
+                        foreach (SpecialDescr i in pp.SpecialDescrList)
                         {
                             // Only string and numeric descriptors carry allowed-set options; other
                             // types are skipped.
@@ -141,14 +141,14 @@ namespace RegParamCollect
                                 // Built with the parameterless constructor, so it begins in
                                 // stUnknown until the parser sets it up.
                                 ParamSetContextString psc = new ParamSetContextString();
-                                _pp0.GetOptionsWordForString(i.Descr, sr0, ref psc);
-                                paramCol.AugmentParamContext(psc, i.CType, sr0);
+                                pp.GetOptionsWordForString(i.Descr, sr, ref psc);
+                                paramCol.AugmentParamContext(psc, i.CType, sr);
                             }
                             else if (i.ParamType == "PARAM_TYPE_NUMERIC")
                             {
                                 ParamSetContext psc = new ParamSetContext();
-                                _pp0.GetOptionsWord(i.Descr, ref psc);
-                                paramCol.AugmentParamContext(psc, i.CType, sr0);
+                                pp.GetOptionsWord(i.Descr, ref psc);
+                                paramCol.AugmentParamContext(psc, i.CType, sr);
                             }
                             else
                             {// do nothing
@@ -156,7 +156,7 @@ namespace RegParamCollect
                         }
                     }
                     // Application counts add up over all scanned files.
-                    paramCol.ApplicationCount = paramCol.ApplicationCount + _pp0.ApplicationCount;                   // chack number of apps
+                    paramCol.ApplicationCount = paramCol.ApplicationCount + pp.ApplicationCount;                   // chack number of apps
                 }
                 // -----------------------------Post file processing----------------------
                 // add CANOPY REQUIRED PARAM here
@@ -196,12 +196,12 @@ namespace RegParamCollect
                     }
                 }
                 // Perform rules checking
-                sr0.RulesCheck(paramCol);
+                sr.RulesCheck(paramCol);
                 // Rules are checked before printing and writing; a failed check that throws leaves
                 // no list file.
-                printParamCountsEx(paramCol, sr0);
+                printParamCountsEx(paramCol, sr);
                 // Create Param List File
-                paramCol.CreateParamListFile( sr0, re);
+                paramCol.CreateParamListFile( sr, re);
                 retcode = ExitCode.Success;
 
             }
