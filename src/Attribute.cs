@@ -35,11 +35,10 @@ namespace RegParamCollect
             {
                 throw new Exception("Internal Error in Attribute Constructor - expect override option");
             }
-            var overrideoption = new OverrideOptions();
             _attributenumber = attributenumber;
             _specialcase = specialcase;
             _reservedtype = reservedtype;
-            _overrideoption = overrideoption;
+            _overrideoption = new OverrideOptions();
         }
 
         public string AttributeNumberHex

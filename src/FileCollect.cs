@@ -77,7 +77,7 @@ namespace RegParamCollect
                 // The wrap repeats at each level of recursion, so a deep failure reaches the
                 // caller with the prefix repeated once per directory level.
                 var s = "Scan Files error : "+e.Message;
-                throw new Exception(s); ;
+                throw new Exception(s);
             }
         }
 

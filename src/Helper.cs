@@ -235,7 +235,7 @@ namespace RegParamCollect
             var slen = s.Length;
             for (var i = 0; i < slen; i++)
             {
-                retval += (int)s[i];
+                retval += s[i];
             }
 
             return retval;

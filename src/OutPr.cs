@@ -149,7 +149,7 @@ namespace RegParamCollect
          _curSW.Write("  {{ {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10}, {11} }}", 
                         ctype, name, paramattribute, paramsize, paramsign, 
                         defaultvalue, defaultvalstr, minval, maxval, valset, h.spcase(specialcase),
-                        defaultvalstr.ToString().Length - 2  );
+                        defaultvalstr.Length - 2  );
          // Flushing after each row keeps the file complete up to the last good row if a later row
          // throws.
          _curSW.Flush();
@@ -431,11 +431,11 @@ namespace RegParamCollect
    /// </summary>
    public void usrcfgH_Callbackdefine(KeyValuePair<string, ParamContext> kv)
    {
-      _usercfgH_SW.WriteLine( "void " + kv.Value.csetcallback.ToString() + "(uint32_t value);");
-      _usercfgH_SW.WriteLine( "void " + kv.Value.cgetcallback.ToString() + "(uint32_t* value);");
+      _usercfgH_SW.WriteLine( "void " + kv.Value.csetcallback + "(uint32_t value);");
+      _usercfgH_SW.WriteLine( "void " + kv.Value.cgetcallback + "(uint32_t* value);");
 
-      _usercfgH_SW.WriteLine( "void " + kv.Value.SetStubFunctionName.ToString() + "(uint32_t value); ");
-      _usercfgH_SW.WriteLine( "void " + kv.Value.GetStubFunctionName.ToString() + "(uint32_t* value); ");
+      _usercfgH_SW.WriteLine( "void " + kv.Value.SetStubFunctionName + "(uint32_t value); ");
+      _usercfgH_SW.WriteLine( "void " + kv.Value.GetStubFunctionName + "(uint32_t* value); ");
    }
 
    public void usrcfgH_attrdef_preamble()
@@ -607,7 +607,7 @@ namespace RegParamCollect
          usercfgC_preamble_line_write( string.Format("   .{0} = {1},", kv.Value.overrideopt.ModgblId, kv.Value.cdefaultvalue));
       }
       else
-         usercfgC_preamble_line_write( "   ." + kv.Value.ctype + " = " + kv.Value.cdefaultvalue.ToString() + ",");
+         usercfgC_preamble_line_write( "   ." + kv.Value.ctype + " = " + kv.Value.cdefaultvalue + ",");
    }
       
    /// <summary>
@@ -1004,7 +1004,7 @@ namespace RegParamCollect
       _usercfgC_SW.WriteLine("            break;                                               ");
       // editflag is emitted as a C expression and compared to true. When it holds, any in-range
       // value is stored. Otherwise the value must also equal one of the listed set values.
-      _usercfgC_SW.WriteLine("         if ( " + kv.Value.editflag.ToString() +  " == true )  // editflag == true check ");
+      _usercfgC_SW.WriteLine("         if ( " + kv.Value.editflag +  " == true )  // editflag == true check ");
       _usercfgC_SW.WriteLine( "         {                                                                              ");
       _usercfgC_SW.WriteLine( "            " + kv.Value.SetFunctionName + "( value, permanent );");
       _usercfgC_SW.WriteLine( "            retval = true;                                                              ");
@@ -1354,7 +1354,7 @@ namespace RegParamCollect
       _usercfgC_SW.WriteLine("      case " + kv.Value.cparamattribute + ": // " + kv.Value.cname + " " + kv.Value.cparamtype );
       // cparamsize is the size for integers and also the declared maximum length for strings.
       // String sizes above the configured limit are clamped below at run time.
-      _usercfgC_SW.WriteLine("         retval = " + kv.Value.cparamsize.ToString() + ";");
+      _usercfgC_SW.WriteLine("         retval = " + kv.Value.cparamsize + ";");
       if ( h.IsStringValueParam( kv.Value.cparamtype ) )
       {
          if ( kv.Value.specialcase == Helper.SpecialCases.spc_vendornew )

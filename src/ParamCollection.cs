@@ -547,7 +547,7 @@ namespace RegParamCollect
                 if (string.IsNullOrEmpty(kp1.Value.cdefaultvalue))
                     cdef = "na";
                 else
-                    cdef = kp1.Value.cdefaultvalue.ToString();
+                    cdef = kp1.Value.cdefaultvalue;
 
                 _outpr.owrite(isFirst, "\"" + kp1.Value.ctype + "\"",
                                 kp1.Value.cname,

@@ -130,14 +130,14 @@ namespace RegParamCollect
                             // Exactly one match is required on the line. Both "true" and "false"
                             // on one line count as two and are rejected.
                             if (mc.Count == 1)
-                                pscs.EnterData(ParamSetContextString.ParamSetStringStates.stEditflag, mc[0].Value.ToString());
+                                pscs.EnterData(ParamSetContextString.ParamSetStringStates.stEditflag, mc[0].Value);
                             else
                                 ParseError(pscs.GetFilePath, pscs.GetLineNumber, "Expect Editflag (e.g. true) in next line after REGISTER_DESC_STRING");
                             break;
                         case ParamSetContextString.ParamSetStringStates.stEditflag:
                             mc = rxshowRadioWidget.Matches(aLine);
                             if (mc.Count == 1)
-                                pscs.EnterData(ParamSetContextString.ParamSetStringStates.stShowRadioWidget, mc[0].Value.ToString());
+                                pscs.EnterData(ParamSetContextString.ParamSetStringStates.stShowRadioWidget, mc[0].Value);
                             else
                                 ParseError(pscs.GetFilePath, pscs.GetLineNumber, "Expect showRadioWidget  (e.g. true) in next line after EditFlag");
                             break;
@@ -146,7 +146,7 @@ namespace RegParamCollect
                             // The quoted-string pattern accepts single or double quotes and skips
                             // backslash-escaped quotes. The stored value keeps its quotes.
                             if (mc.Count == 1)
-                                pscs.EnterData(ParamSetContextString.ParamSetStringStates.stDefaultString, mc[0].Value.ToString());
+                                pscs.EnterData(ParamSetContextString.ParamSetStringStates.stDefaultString, mc[0].Value);
                             else
                                 ParseError(pscs.GetFilePath, pscs.GetLineNumber, "Expect Default string (e.g. \"String\") in next line after showRadioWidget");
                             break;
@@ -168,7 +168,7 @@ namespace RegParamCollect
                                 // 1 and 2 are the two captures. Only the first capture is stored.
                                 if (m.Success && m.Groups.Count == 3)
                                 {
-                                    pscs.EnterData(ParamSetContextString.ParamSetStringStates.stVal, m.Groups[1].Value.ToString());
+                                    pscs.EnterData(ParamSetContextString.ParamSetStringStates.stVal, m.Groups[1].Value);
                                 }
                                 else
                                     ParseError(pscs.GetFilePath, pscs.GetLineNumber, "Expect SVAL(,) or SVAL( somestring, somestring) ");
@@ -299,35 +299,35 @@ namespace RegParamCollect
                             // The line must contain exactly one run of digits. "0, 18" on one line
                             // gives two matches and is rejected.
                             if (mc.Count == 1)
-                                psc.EnterData(ParamSetContext.ParamSetStates.stMinValue, mc[0].Value.ToString());
+                                psc.EnterData(ParamSetContext.ParamSetStates.stMinValue, mc[0].Value);
                             else
                                 ParseError(psc.GetFilePath, psc.GetLineNumber,"Expect MinValue (e.g. 0) in next line after REGISTER_DESC_NUM");
                             break;
                         case ParamSetContext.ParamSetStates.stMinValue:
                             mc = rxmaxValue.Matches(aLine);
                             if (mc.Count == 1)
-                                psc.EnterData(ParamSetContext.ParamSetStates.stMaxValue, mc[0].Value.ToString());
+                                psc.EnterData(ParamSetContext.ParamSetStates.stMaxValue, mc[0].Value);
                             else
                                 ParseError(psc.GetFilePath, psc.GetLineNumber, "Expect MaxValue (e.g. 18) in next line after MinValue");
                             break;
                         case ParamSetContext.ParamSetStates.stMaxValue:
                             mc = rxEditflag.Matches(aLine);
                             if (mc.Count == 1)
-                                psc.EnterData(ParamSetContext.ParamSetStates.stEditflag, mc[0].Value.ToString());
+                                psc.EnterData(ParamSetContext.ParamSetStates.stEditflag, mc[0].Value);
                             else
                                 ParseError(psc.GetFilePath, psc.GetLineNumber, "Expect Editflag (e.g. true) in next line after MaxValue");
                             break;
                         case ParamSetContext.ParamSetStates.stEditflag:
                             mc = rxshowRadioWidget.Matches(aLine);
                             if (mc.Count == 1)
-                                psc.EnterData(ParamSetContext.ParamSetStates.stShowRadioWidget, mc[0].Value.ToString());
+                                psc.EnterData(ParamSetContext.ParamSetStates.stShowRadioWidget, mc[0].Value);
                             else
                                 ParseError(psc.GetFilePath, psc.GetLineNumber, "Expect showRadioWidget (e.g. true) in next line after EditFlag");
                             break;
                         case ParamSetContext.ParamSetStates.stShowRadioWidget:
                             mc = rxdescr.Matches(aLine);
                             if (mc.Count == 1)
-                                psc.EnterData(ParamSetContext.ParamSetStates.stDescr, mc[0].Value.ToString());
+                                psc.EnterData(ParamSetContext.ParamSetStates.stDescr, mc[0].Value);
                             else
                                 ParseError(psc.GetFilePath, psc.GetLineNumber, "Expect Description in next line after showRadioWidget");
                             break;
@@ -346,7 +346,7 @@ namespace RegParamCollect
                                         // The group holds only the hex digits, so the "0x" prefix
                                         // is put back. For "NVAL(0x1F, ...)" the value stored is
                                         // "0x1F".
-                                        var gp = "0x" + m.Groups[1].Value.ToString();
+                                        var gp = "0x" + m.Groups[1].Value;
                                         psc.EnterData(ParamSetContext.ParamSetStates.stVal, gp);
                        
                                         // Check if end
@@ -481,7 +481,7 @@ namespace RegParamCollect
                             isAppName = false;
                             if (mc.Count == 1)
                             {
-                                var appNameVal = mc[0].Value.ToString();
+                                var appNameVal = mc[0].Value;
                                 // The two enclosing quotes do not count toward the limit.
                                 // "\"Tuner\"" is 7 characters, so 5 is checked against the
                                 // maximum.
@@ -536,13 +536,13 @@ namespace RegParamCollect
                                     // The limits are checked on the matched text. For names this
                                     // includes the quotes, unlike the application-name check
                                     // above.
-                                    if (mc[0].Value.ToString().Length > sRules.MaxTypeLenInMacro)
+                                    if (mc[0].Value.Length > sRules.MaxTypeLenInMacro)
                                     {
-                                        var msg = string.Format("Type length exceeded: {0} allowed: {1}", mc[0].Value.ToString().Length, sRules.MaxTypeLenInMacro);
+                                        var msg = string.Format("Type length exceeded: {0} allowed: {1}", mc[0].Value.Length, sRules.MaxTypeLenInMacro);
                                         ParseError (pc.GetFilePath, pc.GetLineNumber, msg);
                                     }
                                     else
-                                        pc.EnterData(ParamContext.ParamCollectStates.stType, mc[0].Value.ToString());
+                                        pc.EnterData(ParamContext.ParamCollectStates.stType, mc[0].Value);
                                 }
                                 else
                                     ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect Type (e.g. selManBCEdit) in next line after REGISTER_PARAM");
@@ -551,13 +551,13 @@ namespace RegParamCollect
                                 mc = rxname.Matches(aLine);
                                 if(mc.Count==1)
                                 {
-                                    if (mc[0].Value.ToString().Length > sRules.MaxNameLenInMacro)
+                                    if (mc[0].Value.Length > sRules.MaxNameLenInMacro)
                                     {
-                                        var msg = string.Format("Name length exceeded: {0} allowed: {1}", mc[0].Value.ToString().Length, sRules.MaxNameLenInMacro);
+                                        var msg = string.Format("Name length exceeded: {0} allowed: {1}", mc[0].Value.Length, sRules.MaxNameLenInMacro);
                                         ParseError(pc.GetFilePath, pc.GetLineNumber, msg);
                                     }
                                     else
-                                        pc.EnterData(ParamContext.ParamCollectStates.stName, mc[0].Value.ToString());
+                                        pc.EnterData(ParamContext.ParamCollectStates.stName, mc[0].Value);
                                  
                                 }
                                 else
@@ -567,13 +567,13 @@ namespace RegParamCollect
                                 mc = rxshortName.Matches(aLine);
                                 if (mc.Count == 1)
                                 {
-                                    if (mc[0].Value.ToString().Length > sRules.MaxShortNameLenInMacro)
+                                    if (mc[0].Value.Length > sRules.MaxShortNameLenInMacro)
                                     {
-                                        var msg = string.Format("ShortName length exceeded: {0} allowed: {1}", mc[0].Value.ToString().Length, sRules.MaxShortNameLenInMacro);
+                                        var msg = string.Format("ShortName length exceeded: {0} allowed: {1}", mc[0].Value.Length, sRules.MaxShortNameLenInMacro);
                                         ParseError(pc.GetFilePath, pc.GetLineNumber, msg);
                                     }
                                     else
-                                        pc.EnterData(ParamContext.ParamCollectStates.stShortName, mc[0].Value.ToString());
+                                        pc.EnterData(ParamContext.ParamCollectStates.stShortName, mc[0].Value);
                                     
                                 }
                                 else
@@ -583,13 +583,13 @@ namespace RegParamCollect
                                 mc = rxappName.Matches(aLine);
                                 if (mc.Count == 1)
                                 {
-                                    if (mc[0].Value.ToString().Length > sRules.MaxAppNameLenInMacro)
+                                    if (mc[0].Value.Length > sRules.MaxAppNameLenInMacro)
                                     {
-                                        var msg = string.Format("AppName length exceeded: {0} allowed: {1}", mc[0].Value.ToString().Length, sRules.MaxAppNameLenInMacro);
+                                        var msg = string.Format("AppName length exceeded: {0} allowed: {1}", mc[0].Value.Length, sRules.MaxAppNameLenInMacro);
                                         ParseError(pc.GetFilePath, pc.GetLineNumber, msg);
                                     }
                                     else
-                                        pc.EnterData(ParamContext.ParamCollectStates.stAppName, mc[0].Value.ToString());
+                                        pc.EnterData(ParamContext.ParamCollectStates.stAppName, mc[0].Value);
                                   
                                 }
                                 else
@@ -602,13 +602,13 @@ namespace RegParamCollect
 
                                     // An unsupported type stops here, because ParseError throws
                                     // before the value would be entered.
-                                    if (helper.IsValidParamType (mc[0].Value.ToString()) == false)
+                                    if (helper.IsValidParamType (mc[0].Value) == false)
                                     {
-                                        string msg = "Unsupported Param Type : " + mc[0].Value.ToString();
+                                        string msg = "Unsupported Param Type : " + mc[0].Value;
                                         ParseError(pc.GetFilePath, pc.GetLineNumber, msg);
 
                                     }
-                                    pc.EnterData(ParamContext.ParamCollectStates.stParamType, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stParamType, mc[0].Value);
                                 }
                                 else
                                     ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect Param Type (e.g. \"PARAM_TYPE_NUMERIC\" in next line after Name");
@@ -621,13 +621,13 @@ namespace RegParamCollect
                                 if (mc.Count == 1)
                                 {
 
-                                    pc.EnterData(ParamContext.ParamCollectStates.stParamAttribute, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stParamAttribute, mc[0].Value);
                                 }
                                 else
                                 {
                                     mc = rxattrNumberDec.Matches(aLine);
                                     if (mc.Count == 1)
-                                        pc.EnterData(ParamContext.ParamCollectStates.stParamAttribute, mc[0].Value.ToString());
+                                        pc.EnterData(ParamContext.ParamCollectStates.stParamAttribute, mc[0].Value);
                                     else
                                         ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect Attribute number (e.g. 0x889 or 2185) in next line after Param Type");
                                 }
@@ -638,11 +638,11 @@ namespace RegParamCollect
                                 {
                                     // The decimal pattern already holds only digits. This second
                                     // check runs before the size is stored.
-                                    if (helper.IsValNumber(mc[0].Value.ToString()) == false)
+                                    if (helper.IsValNumber(mc[0].Value) == false)
                                         ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect Param Size in decimal ( e.g. 1) in next line after Attribute Number");
  
 
-                                    pc.EnterData(ParamContext.ParamCollectStates.stParamSize, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stParamSize, mc[0].Value);
                                 }
                                 else
                                     ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect Param Size (e.g. 1, ) in next line after Attribute Number");
@@ -654,14 +654,14 @@ namespace RegParamCollect
                                 if (mc.Count == 0)
                                     mc = rxparamSignTrue.Matches(aLine);
                                 if (mc.Count == 1)
-                                    pc.EnterData(ParamContext.ParamCollectStates.stParamSign, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stParamSign, mc[0].Value);
                                 else
                                     ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect Param Sign (e.g. true or false) in next line after Param Size");
                                 break;
                             case ParamContext.ParamCollectStates.stParamSign:
                                 mc = rxparamDescr.Matches(aLine);
                                 if (mc.Count == 1)
-                                    pc.EnterData(ParamContext.ParamCollectStates.stParamDescr, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stParamDescr, mc[0].Value);
                                 else
                                     ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect Param Descr (e.g. selManBCEditDescr) in next line after Param Sign");
                                 break;
@@ -671,13 +671,13 @@ namespace RegParamCollect
                                 mc = rxdefaultValueHex.Matches(aLine);
                                 if (mc.Count == 1)
                                 {
-                                    pc.EnterData(ParamContext.ParamCollectStates.stDefaultValue, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stDefaultValue, mc[0].Value);
                                 }
                                 else
                                 {
                                     mc = rxdefaultValueDec.Matches(aLine);
                                     if (mc.Count == 1)
-                                        pc.EnterData(ParamContext.ParamCollectStates.stDefaultValue, mc[0].Value.ToString());
+                                        pc.EnterData(ParamContext.ParamCollectStates.stDefaultValue, mc[0].Value);
                                     else
                                         ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect Default value in (e.g. 0x01 or 1) in next line after Param Descr");
                                 }
@@ -685,14 +685,14 @@ namespace RegParamCollect
                             case ParamContext.ParamCollectStates.stDefaultValue:
                                 mc = rxsortIndex.Matches(aLine);
                                 if (mc.Count == 1)
-                                    pc.EnterData(ParamContext.ParamCollectStates.stSortIndex, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stSortIndex, mc[0].Value);
                                 else
                                     ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect sortIndex (e.g. 1) in next line after Default value");
                                 break;
                             case ParamContext.ParamCollectStates.stSortIndex:
                                 mc = rxsetcallback.Matches(aLine);
                                 if (mc.Count == 1)
-                                    pc.EnterData(ParamContext.ParamCollectStates.stSetCallback, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stSetCallback, mc[0].Value);
                                 else
                                     ParseError(pc.GetFilePath, pc.GetLineNumber, "Expect setcallback function name in next line after sortIndex");
                                 break;
@@ -700,7 +700,7 @@ namespace RegParamCollect
                                 mc = rxgetcallback.Matches(aLine);
                                 if (mc.Count == 1)
                                 {
-                                    pc.EnterData(ParamContext.ParamCollectStates.stGetCallback, mc[0].Value.ToString());
+                                    pc.EnterData(ParamContext.ParamCollectStates.stGetCallback, mc[0].Value);
 
                                     //  Numeric and string params carry a descriptor block
                                     if ((pc.cparamtype == "PARAM_TYPE_NUMERIC") || (pc.cparamtype == "PARAM_TYPE_STRING"))

@@ -48,7 +48,7 @@ namespace RegParamCollect
         private string _setVal;             // used to accumulate setVal with a comma
 
         /// <summary>
-        /// Used only by valsetArray; EnterData makes its own Helper.
+        /// Used by EnterData and valsetArray.
         /// </summary>
         private Helper h = new Helper();
         //constructor when reaching ALLOW_SET
@@ -72,7 +72,6 @@ namespace RegParamCollect
         /// <param name="content"></param>
         public void EnterData( ParamSetStates pstate , string content)
         {
-            Helper h = new Helper();
             switch ( pstate )
             {
                 case ParamSetStates.stMinValue:

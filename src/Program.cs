@@ -82,7 +82,7 @@ namespace RegParamCollect
                     Console.WriteLine("Usage: RegParamCollect <DCS-Oxpecker Rootfolder>");
                     throw (new Exception("Usage: RegCollectParam <DCS-Oxpecker Rootfolder"));
                 }
-                string rootfolder = args[0].ToString();
+                string rootfolder = args[0];
                 string scanFolder;
                 if ( ! Directory.Exists(rootfolder))
                 {

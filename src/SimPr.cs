@@ -174,14 +174,10 @@ namespace RegParamCollect
             usercfgH_preamble_line_write("                                                                                               ");
             usercfgH_preamble_line_write("/* Public typedef  */                                                                          ");
 
-            {
-                string line = null;
-                // Takes the larger of the two limits, e.g. legacy 32 and vendor 64 give 64, so one
-                // buffer of this size can hold either kind of string.
-                line = string.Format("#define CONSOLIDATED_STR_MAX_SIZE   {0}  // Larger of all max string sizes",
-                                  (sRules.MaxLegacyParamStrLen > sRules.MaxVendorParamStrLen) ? sRules.MaxLegacyParamStrLen : sRules.MaxVendorParamStrLen);
-                usercfgH_preamble_line_write(line);
-            }
+            // Takes the larger of the two limits, e.g. legacy 32 and vendor 64 give 64, so one
+            // buffer of this size can hold either kind of string.
+            usercfgH_preamble_line_write(string.Format("#define CONSOLIDATED_STR_MAX_SIZE   {0}  // Larger of all max string sizes",
+                              (sRules.MaxLegacyParamStrLen > sRules.MaxVendorParamStrLen) ? sRules.MaxLegacyParamStrLen : sRules.MaxVendorParamStrLen));
 
             usercfgH_preamble_line_write(string.Format("#define USER_STR_MAX_SIZE           {0}  // Legacy param max string size", sRules.MaxLegacyParamStrLen));
             
@@ -271,10 +267,10 @@ namespace RegParamCollect
         // -----------------------------------------------
         public void usrcfgH_Callbackdefine(KeyValuePair<string, ParamContext> kv)
         {
-            _usercfgH_SW.WriteLine("void " + kv.Value.csetcallback.ToString() + "(uint32_t value);");
-            _usercfgH_SW.WriteLine("void " + kv.Value.cgetcallback.ToString() + "(uint32_t* value);");
-            _usercfgH_SW.WriteLine("void " + kv.Value.SetStubFunctionName.ToString() + "(uint32_t value); ");
-            _usercfgH_SW.WriteLine("void " + kv.Value.GetStubFunctionName.ToString() + "(uint32_t* value); ");
+            _usercfgH_SW.WriteLine("void " + kv.Value.csetcallback + "(uint32_t value);");
+            _usercfgH_SW.WriteLine("void " + kv.Value.cgetcallback + "(uint32_t* value);");
+            _usercfgH_SW.WriteLine("void " + kv.Value.SetStubFunctionName + "(uint32_t value); ");
+            _usercfgH_SW.WriteLine("void " + kv.Value.GetStubFunctionName + "(uint32_t* value); ");
             
         }
 
@@ -358,7 +354,7 @@ namespace RegParamCollect
         {
             // Writes one designated initializer such as ".foo = 3,"; ctype must name a member
             // added to User_Config_t, or the C file will not compile.
-            usercfgC_preamble_line_write("   ." + kv.Value.ctype + " = " + kv.Value.cdefaultvalue.ToString() + ",");
+            usercfgC_preamble_line_write("   ." + kv.Value.ctype + " = " + kv.Value.cdefaultvalue + ",");
         }
 
         // -----------------------------------------------
