@@ -3,7 +3,7 @@ using Xunit;
 
 namespace RegParamCollect.Tests
 {
-    /// <summary>One run of the program on a copy of the sample root, shared by the job tests that read it.</summary>
+    /// <summary>One run of the program on a copy of the sample root, shared by the tests that read it.</summary>
     public class SampleRun
     {
         public readonly string Root = RunProgram.CopySample();
@@ -16,11 +16,11 @@ namespace RegParamCollect.Tests
         }
     }
 
-    public class JobTests : IClassFixture<SampleRun>
+    public class SampleRunTests : IClassFixture<SampleRun>
     {
         readonly SampleRun _run;
 
-        public JobTests(SampleRun run)
+        public SampleRunTests(SampleRun run)
         {
             _run = run;
         }
@@ -32,7 +32,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job1_WritesFiveFilesWithOneRowPerParameterAndKeyboardInject()
+        public void WritesFiveFilesWithOneRowPerParameterAndKeyboardInject()
         {
             Assert.Equal(0, _run.ExitCode);
             foreach (string f in new[] { RunProgram.ParamsH, RunProgram.UsercfgC, "Drivers/BSP/Feature/canopyAuto_usercfg.h",
@@ -47,7 +47,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job1_AcceptsTheOtherTreeLayout()
+        public void AcceptsTheOtherTreeLayout()
         {
             string root = RunProgram.CopySample();
             Directory.Move(Path.Combine(root, "TouchGFX"), Path.Combine(root, "TouchGFX_Oxpecker"));
@@ -58,7 +58,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job2_AssignsFixedExplicitAndAllocatedNumbersAndBuckets()
+        public void AssignsFixedExplicitAndAllocatedNumbersAndBuckets()
         {
             string h = RunProgram.Read(_run.Root, RunProgram.ParamsH);
             Assert.Contains("{ \"gblDispTout\", \"Display Timeout\", 0x860,", h);
@@ -76,7 +76,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job3_DescriptorsLandInTablesAndGenericSetInt()
+        public void DescriptorsLandInTablesAndGenericSetInt()
         {
             string h = RunProgram.Read(_run.Root, RunProgram.ParamsH);
             Assert.Contains("0x8C3, 1, \"false\", 0x05, \"na\", 0, 10, {0, 5, 10}, spc_vendornew", h);
@@ -92,7 +92,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job4_StubDefinedInFeatureSourceGetsNoEmptyBody()
+        public void StubDefinedInFeatureSourceGetsNoEmptyBody()
         {
             string c = RunProgram.Read(_run.Root, RunProgram.UsercfgC);
             Assert.DoesNotContain("void sampleVolume_cbsetstubfn(uint32_t value)", c);
@@ -102,7 +102,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job5_PrintsCountTable()
+        public void PrintsCountTable()
         {
             Assert.Matches(@"APPLICATION_COUNT\s+\|\s+2 \|\s+10", _run.Output);
             Assert.Matches(@"Vendor String PARAM Count\s+\|\s+1 \|\s+15", _run.Output);
@@ -111,7 +111,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job6_OtherPackagingToolVersionStopsBeforeAnyFile()
+        public void OtherPackagingToolVersionStopsBeforeAnyFile()
         {
             string root = RunProgram.CopySample();
             string xml = Path.Combine(root, "bldChainVersions.xml");
@@ -124,7 +124,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job7_DuplicateSetCallbackNamesFileAndLine()
+        public void DuplicateSetCallbackNamesFileAndLine()
         {
             string root = RunProgram.CopySample();
             string cpp = Path.Combine(root, "TouchGFX/gui/src/display_screen/DisplayView.cpp");
@@ -139,7 +139,7 @@ namespace RegParamCollect.Tests
         }
 
         [Fact]
-        public void Job8_NoArgumentPrintsUsage()
+        public void NoArgumentPrintsUsage()
         {
             string output;
 
